@@ -1,0 +1,81 @@
+using System;
+using System.Data;
+using sellenor.Data;
+
+namespace sellenor.Business
+{
+  /// <summary>
+  /// Verksamhetslogik relaterad till visning, inmatning mm av anhöriga
+  /// </summary>
+  public class DependantsBusiness
+  {
+    private readonly long mBeneficiaryId;
+    private readonly DataManager mDataManager;
+
+    /// <summary>
+    /// The beneficiary id limits only the Dependants list; DependantCount and DeleteDependant do
+    /// not use it.
+    /// </summary>
+    public DependantsBusiness(DataManager pDataManager, long pBeneficiaryId)
+    {
+      mDataManager = pDataManager;
+      mBeneficiaryId = pBeneficiaryId;
+    }
+
+    /// <summary>
+    /// Ta bort anhörig med angiven id
+    /// </summary>
+    /// <param name="pDependantId">Id på anhörig som ska tas bort</param>
+    public void DeleteDependant(long pDependantId)
+    {
+      try
+      {
+        mDataManager.DeleteDependant(pDependantId);
+      }
+      catch (Exception e)
+      {
+        throw new BusinessException("Ta bort anhörig", e);
+      }
+    }
+
+    /// <summary>
+    /// Hämta alla anhöriga
+    /// </summary>
+    /// <returns>Radkollektion med anhöriga</returns>
+    public DataRowCollection Dependants
+    {
+      get
+      {
+        try
+        {
+          // Every column of the dependants belonging to this beneficiary is returned.
+          return mDataManager.SelectDependants(mBeneficiaryId, "*");
+        }
+        catch (Exception e)
+        {
+          throw new BusinessException("Hämta anhöriga", e);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Hämta antalet anhöriga
+    /// </summary>
+    public long DependantCount
+    {
+      get
+      {
+        try
+        {
+          // The count is taken with no beneficiary filter, so it covers all dependants in the
+          // database.
+          return mDataManager.SelectDependantScalar("COUNT(*)");
+        }
+        catch (Exception e)
+        {
+          throw new BusinessException("Räkna anhöriga", e);
+        }
+      }
+    }
+  }
+}

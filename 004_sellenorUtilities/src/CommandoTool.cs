@@ -1,0 +1,118 @@
+using System;
+using Microsoft.Win32;
+using System.IO;
+using System.Data;
+using sellenor.Data;
+
+namespace sellenor.Utilities
+{
+    public static class CommandoTool
+    {
+        /// <summary>
+        /// Opens a new connection for this one command and closes it afterwards. Returns the row
+        /// count reported by DataManager.
+        /// </summary>
+        public static int RunCommand(string pCommand, bool pAsTransaction)
+        {
+            int rowsAffected = 0;
+            // Line breaks become spaces and double quotes are removed, so callers must quote SQL
+            // literals with single quotes.
+            pCommand = FixCommandText(pCommand);
+
+            DataManager dm = new DataManager();
+
+            dm.Connect(GetCurrentDataFile());
+            rowsAffected= dm.RunSqlCommand(pCommand, pAsTransaction);
+
+            dm.Disconnect();
+
+            return rowsAffected;
+        }
+
+        public static string GetSettingValue(string pSettingName)
+        {
+            // The two fallback texts let a caller tell these cases apart. This one is kept when
+            // nothing overwrites it; "ej tillgängligt" means the read threw.
+            string value = "inget värde";
+            DataManager dm = new DataManager();
+            
+            try
+            {
+                dm.Connect(GetCurrentDataFile());
+                value = dm.GetSettingValue(pSettingName);
+                dm.Disconnect();
+            }
+            catch (Exception)
+            {
+                value = "ej tillgängligt";
+            }
+             
+            return value;
+        }
+
+
+        public static string GetTableNames()
+        {
+            string retVal = "";
+            DataManager dm = new DataManager();
+
+            dm.Connect(GetCurrentDataFile());
+            retVal = dm.GetAllTableNames();
+            dm.Disconnect();
+
+            return retVal;
+        }
+
+        public static bool CheckIfTableExists(string pTableName)
+        {
+            bool retVal = false;
+            DataManager dm = new DataManager();
+
+            dm.Connect(GetCurrentDataFile());
+            retVal = dm.CheckIfTableExists(pTableName);
+            dm.Disconnect();
+
+            return retVal;
+        }
+
+        /// <summary>
+        /// Resolves the database file in this order, each step overriding the one before: default
+        /// path, then the registry "datafile" value, then the development database path.
+        /// </summary>
+        public static string GetCurrentDataFile()
+        {
+            Microsoft.Win32.RegistryKey appKey;
+            // CreateSubKey opens each key, or creates it if it is missing, so this call also
+            // leaves the key chain in place under HKCU\Software.
+            appKey = Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey("Godman").CreateSubKey(SettingsTool.GetApplicationName()).CreateSubKey(SettingsTool.GetMainVersion());
+
+            string 
+            path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\GodmanRedovisning";
+            path = Path.Combine(path, SettingsTool.GetDbName());
+
+            string 
+            dataFile = (string)appKey.GetValue("datafile", path);
+
+            DataManager dm = new DataManager();
+
+
+            // When developing mode is on, the registry value is ignored entirely.
+            if (SettingsTool.GetDevelopingMode().ToLower() == "true") dataFile = SettingsTool.DevelopDbPath();
+
+            return dataFile;
+        }
+
+        private static string FixCommandText(string pCommand)
+        {
+            // A null command is passed through unchanged. The string extensions would throw on
+            // null.
+            if (pCommand != null)
+            {
+                pCommand = pCommand.ReplaceLineBreaks(" ");
+                pCommand = pCommand.RemoveQuotationMarks();
+            }
+
+            return pCommand;
+        }
+    }
+}
