@@ -13,8 +13,8 @@ namespace sellenor.Business
     private readonly DataManager mDataManager;
 
     /// <summary>
-    /// The beneficiary id limits only the Dependants list; DependantCount and DeleteDependant do
-    /// not use it.
+    /// The beneficiary id limits the Dependants list and DependantCount; DeleteDependant does not
+    /// use it.
     /// </summary>
     public DependantsBusiness(DataManager pDataManager, long pBeneficiaryId)
     {
@@ -67,9 +67,8 @@ namespace sellenor.Business
       {
         try
         {
-          // The count is taken with no beneficiary filter, so it covers all dependants in the
-          // database.
-          return mDataManager.SelectDependantScalar("COUNT(*)");
+          // Only the dependants of this beneficiary are counted.
+          return Convert.ToInt64(mDataManager.SelectDependants(mBeneficiaryId, "COUNT(*)")[0][0]);
         }
         catch (Exception e)
         {

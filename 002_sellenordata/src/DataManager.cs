@@ -645,6 +645,26 @@ namespace sellenor.Data
 			}
 		}
 		
+		/// <summary>
+		/// Deletes a beneficiary's rows, only those of one year when year is not 0.
+		/// </summary>
+		private void DeleteRows(TableInfo table, long beneficiaryId, long year)
+		{
+			try
+			{
+				SQLiteCommand command = mConnection.CreateCommand();
+				command.CommandText = "DELETE FROM " + table.name + " WHERE beneficiaryid=@beneficiaryId" + (year != 0 ? " AND year=@year" : "");
+				command.Parameters.AddWithValue("@beneficiaryId", beneficiaryId);
+				if (year != 0)
+					command.Parameters.AddWithValue("@year", year);
+				command.ExecuteNonQuery();
+			}
+			catch (Exception e)
+			{
+				throw new DataAccessException("Kunde inte ta bort data i \"" + table.name + "\"", e);
+			}
+		}
+		
 		public void RunUpdateSqlCommand(string pTable, string pColumn, string pOldValue, string pNewValue)
 		{
 			SQLiteCommand dbCommand = mConnection.CreateCommand();
@@ -958,7 +978,7 @@ namespace sellenor.Data
 		public long SelectAccountScalar(long beneficiaryId, long year, AccountType type, string expression)
 		{
 			return GetQueryScalarAsLong(DataInfo.TABLE_ACCOUNTS, 
-			                            "SELECT " + expression + " FROM accounts WHERE benficiaryid=" + beneficiaryId + " AND year=" + year + " AND type=" + (long)type + " ORDER BY CAST(defaultaccount as INTEGER) DESC, name");
+			                            "SELECT " + expression + " FROM accounts WHERE beneficiaryid=" + beneficiaryId + " AND year=" + year + " AND type=" + (long)type + " ORDER BY CAST(defaultaccount as INTEGER) DESC, name");
 		}
 		
 		public DataRow SelectAccount(long accountId, string columns)
@@ -1332,7 +1352,7 @@ namespace sellenor.Data
 
 		public string UpdateSetting(DataRow row)
 		{
-		    return UpdateRow(mSettingAdapter, DataInfo.TABLE_SETTINGS, row, row[0].ToString());
+		    return UpdateRow(mSettingAdapter, DataInfo.TABLE_SETTINGS, row, row["settingname"].ToString());
 		}
 
 		// Uppdaterar hdependants returnerar nyskapat id vid insert
@@ -1343,7 +1363,7 @@ namespace sellenor.Data
 
 		/// <summary>
 		/// All of the beneficiary's rows are removed in one transaction, so a failure part way
-		/// leaves nothing deleted. Dependants and attachments are not part of it.
+		/// leaves nothing deleted.
 		/// </summary>
 		public void DeleteBeneficiary(long id)
 		{
@@ -1362,6 +1382,10 @@ namespace sellenor.Data
 				DeleteRows(DataInfo.TABLE_ACCOUNTS, "beneficiaryid=" + id);
 
 				DeleteRows(DataInfo.TABLE_ANNUALNOTES, "beneficiaryid=" + id);
+
+				DeleteRows(DataInfo.TABLE_DEPENDANTS, id, 0);
+
+				DeleteRows(DataInfo.TABLE_ATTACHMENT, id, 0);
 
 				Commit();
 			}
@@ -1397,6 +1421,8 @@ namespace sellenor.Data
 				DeleteRows(DataInfo.TABLE_ACCOUNTS, where);
 
 				DeleteRows(DataInfo.TABLE_ANNUALNOTES, where);
+
+				DeleteRows(DataInfo.TABLE_ATTACHMENT, beneficiaryId, year);
 
 				Commit();
 			}
