@@ -18,23 +18,28 @@ namespace sellenor.Tests
     {
         readonly DataBusiness mData;
         readonly string mDefaultFile;
+        readonly string mBackup;
 
         public CurrentDataFileTests()
         {
             mData = mBusinessManager.GetData();
-            mData.SelectDefault();
             mDefaultFile = CommandoTool.GetCurrentDataFile();
+            // The program's folder holds the default file and the upgrade's backup.
+            Directory.CreateDirectory(Path.GetDirectoryName(mDefaultFile));
+            mBackup = Path.Combine(Path.GetDirectoryName(mDefaultFile), "_bak09_5" + SettingsTool.GetDbName());
+            File.Delete(mBackup);
         }
 
-        void Choose(string dataFile)
+        public override void Dispose()
         {
-            mData.Select(dataFile);
+            mData.SelectDefault();
+            base.Dispose();
         }
 
         [Fact]
         public void CommandsRunOnTheChosenFileAndTheDefaultComesBack()
         {
-            Choose(mDataFile);
+            mData.Select(mDataFile);
             Assert.Equal(mDataFile, CommandoTool.GetCurrentDataFile());
 
             Assert.Equal(1, CommandoTool.RunCommand("UPDATE settings\r\nSET value='egen.rtf' WHERE settingname=\"'yearreportname'\"", true));
@@ -52,7 +57,7 @@ namespace sellenor.Tests
         [Fact]
         public void DevelopingModeTakesTheDevelopDataFile()
         {
-            Choose(mDataFile);
+            mData.Select(mDataFile);
             string develop = Path.Combine(mFolder, "develop.db");
             string config = Path.Combine(mFolder, "develop.config");
             File.WriteAllText(config, File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile)
@@ -78,7 +83,7 @@ namespace sellenor.Tests
         [Fact]
         public void SelectingAFileThatIsNoDataFileKeepsTheCurrentOne()
         {
-            Choose(mDataFile);
+            mData.Select(mDataFile);
             NewBeneficiary("Anna", "Berg");
             string text = Path.Combine(mFolder, "text.txt");
             File.WriteAllText(text, "ingen databas");
@@ -92,9 +97,10 @@ namespace sellenor.Tests
         [Fact]
         public void UpgradeOfANewFileOnlyWritesTheMarker()
         {
-            Choose(mDataFile);
+            mData.Select(mDataFile);
             ApplicationUpdater.DoUpdateThings();
 
+            Assert.False(File.Exists(mBackup));
             Assert.Equal("2009.5", CommandoTool.GetSettingValue("uppdatering"));
             Assert.Equal(2, new SettingsBusiness(mDataManager).Settings.Count);
         }
@@ -102,13 +108,11 @@ namespace sellenor.Tests
         [Fact]
         public void UpgradeOfAnOlderFileBacksItUpAndAddsColumnsTablesAndMarker()
         {
-            string backup = Path.Combine(Path.GetDirectoryName(mDefaultFile), "_bak09_5" + SettingsTool.GetDbName());
-            File.Delete(backup);
-            Choose(OldFile("CREATE TABLE accounts (id INTEGER PRIMARY KEY, beneficiaryid INTEGER, idpreviousyear INTEGER, type INTEGER, year INTEGER, dayofyear INTEGER, startingbalance INTEGER, endingbalance INTEGER, name TEXT, verificationno TEXT, extra1 TEXT, extra2 TEXT);"));
+            mData.Select(OldFile("CREATE TABLE accounts (id INTEGER PRIMARY KEY, beneficiaryid INTEGER, idpreviousyear INTEGER, type INTEGER, year INTEGER, dayofyear INTEGER, startingbalance INTEGER, endingbalance INTEGER, name TEXT, verificationno TEXT, extra1 TEXT, extra2 TEXT);"));
 
             ApplicationUpdater.DoUpdateThings();
 
-            Assert.True(File.Exists(backup));
+            Assert.True(File.Exists(mBackup));
             Assert.Equal("2009.5", CommandoTool.GetSettingValue("uppdatering"));
             Assert.True(CommandoTool.CheckIfTableExists("attachments"));
             Assert.True(CommandoTool.CheckIfTableExists("dependants"));
@@ -123,7 +127,7 @@ namespace sellenor.Tests
         [Fact]
         public void AFailedUpgradeStepThrowsUpdateExceptionAndKeepsTheMarker()
         {
-            Choose(OldFile(""));
+            mData.Select(OldFile(""));
 
             Assert.Throws<UpdateException>(() => ApplicationUpdater.DoUpdateThings());
             Assert.Null(CommandoTool.GetSettingValue("uppdatering"));

@@ -23,7 +23,7 @@ namespace sellenor.Tests
             mBusinessManager = new BusinessManager(mDataManager);
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             mDataManager.Disconnect();
             Directory.Delete(mFolder, true);
