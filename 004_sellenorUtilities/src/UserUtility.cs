@@ -27,8 +27,7 @@ namespace sellenor.Utilities
                     return (Convert.ToInt64(value) * sign).ToString("N0", new CultureInfo("sv-SE"));
 
                 case "balancechange":
-                    long change = Convert.ToInt64(value) * sign;
-                    return (change > 0 ? "+" : "") + change.ToString("N0", new CultureInfo("sv-SE"));
+                    return (Convert.ToInt64(value) * sign > 0 ? "+" : "") + GetPresentationStringValue("amount", value, year, sign);
 
                 case "dayofyear":
                     return CalenderUtility.GetDateFromYearAndDay((int) year, Convert.ToInt32(value));
