@@ -47,6 +47,7 @@ namespace sellenor.Tests
         public void DefaultAccountIsListedFirstAndVoucherNumbersGoOnOverAccountsAndTransactions()
         {
             AccountBusiness first = mBusinessManager.GetMonetaryAccount(mId, 2025, BusinessManager.NEW_ID);
+            Assert.Equal(1, first.NextVerificationNo);
             DataRow row = first.Data;
             row["name"] = "A-konto";
             row["verificationno"] = "1";

@@ -130,7 +130,7 @@ namespace sellenor.Tests
             mData.Select(OldFile(""));
 
             Assert.Throws<UpdateException>(() => ApplicationUpdater.DoUpdateThings());
-            Assert.Null(CommandoTool.GetSettingValue("uppdatering"));
+            Assert.Equal("inget värde", CommandoTool.GetSettingValue("uppdatering"));
             Assert.Throws<UpdateException>(() => DbUpdater.AddTable("CREATE TABLE trustees (id INTEGER)", ""));
         }
 

@@ -37,6 +37,10 @@ namespace sellenor.Tests
         [Fact]
         public void YearReportFromTheShippedTemplateHoldsNamesDatesRowsAndSumsThatAgree()
         {
+            AnnualNoteBusiness note = mBusinessManager.GetAnnualNote(mId, 2025);
+            DataRow noteRow = note.Data;
+            noteRow["note"] = "Hyra:\t6500";
+            note.UpdateAnnualNote(noteRow);
             string template = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rapporter", "arsrakning_std.rtf"));
             string report = mBusinessManager.GetPrint(mId, 2025).PrepareRTFDocument(template);
 
@@ -53,6 +57,8 @@ namespace sellenor.Tests
             Assert.Contains(@"Summa utgifter\cell\pard\intbl\qr 2\'A0000", report);
             Assert.Contains(@"slut\cell\pard\intbl\qr 11\'A0500", report);
             Assert.Contains(@"Beh\'e5llning\cell\pard\intbl\qr 461\'A0500", report);
+            Assert.Contains(@"Hyra:\'096500", report);
+            Assert.Equal(@"463\'A0500", mBusinessManager.GetPrint(mId, 2025).PrepareRTFDocument("<sum:expenseAndYield/>"));
         }
 
         [Fact]

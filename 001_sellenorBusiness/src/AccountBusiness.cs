@@ -111,9 +111,9 @@ namespace sellenor.Business
 
           // Ta det högsta numret i transaktionerna och vilv av konton
           if (CommonTool.IsDbNull(objTrans))
-            objTrans = 0;
+            objTrans = 1;
           if (CommonTool.IsDbNull(objAccts))
-            objAccts = 0;
+            objAccts = 1;
 
           // Kolla att de är giltiga
           if (CommonTool.IsNumeric(objTrans))

@@ -65,7 +65,7 @@ namespace sellenor.Business
 				if (c < 32 || c >= 128 && c <= 255 || c == '\\' || c == '{' || c == '}')
 				{
 					stb.Append(@"\'");
-					stb.Append(Convert.ToInt32(c).ToString("X"));
+					stb.Append(Convert.ToInt32(c).ToString("X2"));
 					continue;
 				}
 
@@ -171,7 +171,7 @@ namespace sellenor.Business
 						mSumRow	= mDataManager.SelectColumns(mBeneficiaryId, mYear, "*, "
 							+ "monetaryAssets + otherAssets AS allAssets, "
 							+ "monetaryAssets + otherAssets - debt AS yield, "
-							+ "expense + monetaryAssets + otherAssets - debt AS expenseAndYield, "
+							+ "monetaryAssets + otherAssets - debt - expense AS expenseAndYield, "
 							+ "startingMonetaryAssets + income AS startingMonetaryAssetsAndIncome, "
 							+ "monetaryAssets - expense AS monetaryAssetsAndExpense, "
 							+ "monetaryAssets - startingMonetaryAssets AS monetaryAssetsChange, "

@@ -32,14 +32,14 @@ namespace sellenor.Utilities
         public static string GetSettingValue(string pSettingName)
         {
             // The two fallback texts let a caller tell these cases apart. This one is kept when
-            // nothing overwrites it; "ej tillgängligt" means the read threw.
+            // the file holds no value; "ej tillgängligt" means the read threw.
             string value = "inget värde";
             DataManager dm = new DataManager();
             
             try
             {
                 dm.Connect(GetCurrentDataFile());
-                value = dm.GetSettingValue(pSettingName);
+                value = dm.GetSettingValue(pSettingName) ?? value;
                 dm.Disconnect();
             }
             catch (Exception)
