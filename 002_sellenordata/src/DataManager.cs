@@ -755,8 +755,8 @@ namespace sellenor.Data
 				// and the tables would then never be built.
 				if (!File.Exists(dataBasePath))
 				{
-					// Create database if it doesnt exist
-					if (!Directory.Exists(Path.GetDirectoryName(dataBasePath)))
+					// Create database if it doesnt exist; a plain file name lies in the current folder
+					if (Path.GetDirectoryName(dataBasePath) != "" && !Directory.Exists(Path.GetDirectoryName(dataBasePath)))
 					{
 						Directory.CreateDirectory(Path.GetDirectoryName(dataBasePath));
 					}
@@ -785,7 +785,10 @@ namespace sellenor.Data
 			catch (Exception e)
 			{
 				// Without this reset, a half-opened connection would still count as connected, and
-				// the next Connect would try to disconnect it.
+				// the next Connect would try to disconnect it. It is closed first, so the file is
+				// not left locked.
+				if (mConnection != null)
+					mConnection.Close();
 				mConnection = null;
 				throw new DataAccessException("Kunde inte ansluta till databas", e);
 			}
