@@ -117,7 +117,7 @@ namespace sellenor.Business
 
           // Kolla att de är giltiga
           if (CommonTool.IsNumeric(objTrans))
-            if (CommonTool.IsNumeric(objTrans))
+            if (CommonTool.IsNumeric(objAccts))
               // Returnera det högsta av de som hittats tranagerna och konton (vilka ej skrivs sist)
               return CommonTool.GetHigestNumber(System.Convert.ToInt64(objTrans), System.Convert.ToInt64(objAccts));
 

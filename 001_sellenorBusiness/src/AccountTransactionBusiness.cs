@@ -264,7 +264,7 @@ namespace sellenor.Business
             long day = MostRecentDayOfYear;
             // With no transactions this year, today's day of year is used if the year is the
             // current one, otherwise day 1.
-            if (day == 0)
+            if (day == -1)
             {
               if (DateTime.Today.Year == mYear)
                 day = DateTime.Today.DayOfYear;
@@ -312,7 +312,8 @@ namespace sellenor.Business
     }
 
     /// <summary>
-    /// Get the highest date for all transactions within the selcted period, minus one.
+    /// Get the highest date for all transactions within the selcted period, minus one; -1 when
+    /// there are none.
     /// </summary>
     public long MostRecentDayOfYear
     {
@@ -321,10 +322,10 @@ namespace sellenor.Business
         try
         {
           // MAX over no rows returns one row holding DBNull, so result[0][0] is always present and
-          // DBNull means no transactions.
+          // DBNull means no transactions. A latest day 1 gives 0.
           DataRowCollection result = mDataManager.SelectTransactions(mBeneficiaryId, mYear, "MAX(dayofyear)");
           object obj = result[0][0];
-          if (DBNull.Value.Equals(obj)) return 0;
+          if (DBNull.Value.Equals(obj)) return -1;
           return System.Convert.ToInt64(obj) - 1;
         }
         catch (Exception e)
@@ -353,7 +354,7 @@ namespace sellenor.Business
 
           // Kolla att de är giltiga
           if (sellenor.Utilities.CommonTool.IsNumeric(objTrans))
-            if (sellenor.Utilities.CommonTool.IsNumeric(objTrans))
+            if (sellenor.Utilities.CommonTool.IsNumeric(objAccts))
               // Returnera det högsta av de som hittats tranagerna och konton (vilka ej skrivs sist)
               return sellenor.Utilities.CommonTool.GetHigestNumber(System.Convert.ToInt64(objTrans), System.Convert.ToInt64(objAccts));
 

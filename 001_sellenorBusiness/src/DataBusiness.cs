@@ -68,10 +68,10 @@ namespace sellenor.Business
 
                 // CreateSubKey opens existing keys or creates missing ones, so this path works on
                 // first run; the last two levels follow application name and main version, so each
-                // main version remembers its own file.
-                RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey("Godman").CreateSubKey(SettingsTool.GetApplicationName()).CreateSubKey(SettingsTool.GetMainVersion());
-
-                key.SetValue("datafile", fileName);
+                // main version remembers its own file. Both keys are closed afterwards.
+                using (RegistryKey software = Registry.CurrentUser.OpenSubKey("Software", true))
+                using (RegistryKey key = software.CreateSubKey(@"Godman\" + SettingsTool.GetApplicationName() + @"\" + SettingsTool.GetMainVersion()))
+                    key.SetValue("datafile", fileName);
             }
             catch (Exception ex)
             {
@@ -90,9 +90,10 @@ namespace sellenor.Business
                 string fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\GodmanRedovisning", SettingsTool.GetDbName());
                 mDataManager.SwitchDataBase(fileName);
 
-                RegistryKey key = Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey("Godman").CreateSubKey(SettingsTool.GetApplicationName()).CreateSubKey(SettingsTool.GetMainVersion());
-                // The false argument means a missing value is not an error.
-                key.DeleteValue("datafile", false);
+                using (RegistryKey software = Registry.CurrentUser.OpenSubKey("Software", true))
+                using (RegistryKey key = software.CreateSubKey(@"Godman\" + SettingsTool.GetApplicationName() + @"\" + SettingsTool.GetMainVersion()))
+                    // The false argument means a missing value is not an error.
+                    key.DeleteValue("datafile", false);
             }
             catch (Exception ex)
             {

@@ -33,9 +33,9 @@ namespace sellenor.Business
                 row.BeginEdit();
                 row["beneficiaryid"] = mBeneficiaryId;
                 row["year"] = lYear;
-                // The defaults cover days 1 to 365, so the last day of a leap year falls outside.
+                // The defaults cover the whole year, days 1 to 366 in a leap year.
                 row["startdayofyear"] = 1;
-                row["enddayofyear"] = 365;
+                row["enddayofyear"] = DateTime.IsLeapYear((int)lYear) ? 366 : 365;
                 // New years start unlocked.
                 row["locked"] = 0;
                 row.EndEdit();
