@@ -22,9 +22,14 @@ namespace sellenor.Utilities
             DataManager dm = new DataManager();
 
             dm.Connect(GetCurrentDataFile());
-            rowsAffected= dm.RunSqlCommand(pCommand, pAsTransaction);
-
-            dm.Disconnect();
+            try
+            {
+                rowsAffected= dm.RunSqlCommand(pCommand, pAsTransaction);
+            }
+            finally
+            {
+                dm.Disconnect();
+            }
 
             return rowsAffected;
         }
@@ -40,11 +45,14 @@ namespace sellenor.Utilities
             {
                 dm.Connect(GetCurrentDataFile());
                 value = dm.GetSettingValue(pSettingName) ?? value;
-                dm.Disconnect();
             }
             catch (Exception)
             {
                 value = "ej tillgängligt";
+            }
+            finally
+            {
+                dm.Disconnect();
             }
              
             return value;
@@ -57,8 +65,14 @@ namespace sellenor.Utilities
             DataManager dm = new DataManager();
 
             dm.Connect(GetCurrentDataFile());
-            retVal = dm.GetAllTableNames();
-            dm.Disconnect();
+            try
+            {
+                retVal = dm.GetAllTableNames();
+            }
+            finally
+            {
+                dm.Disconnect();
+            }
 
             return retVal;
         }
@@ -69,8 +83,14 @@ namespace sellenor.Utilities
             DataManager dm = new DataManager();
 
             dm.Connect(GetCurrentDataFile());
-            retVal = dm.CheckIfTableExists(pTableName);
-            dm.Disconnect();
+            try
+            {
+                retVal = dm.CheckIfTableExists(pTableName);
+            }
+            finally
+            {
+                dm.Disconnect();
+            }
 
             return retVal;
         }
@@ -83,8 +103,10 @@ namespace sellenor.Utilities
         {
             Microsoft.Win32.RegistryKey appKey;
             // CreateSubKey opens each key, or creates it if it is missing, so this call also
-            // leaves the key chain in place under HKCU\Software.
-            appKey = Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey("Godman").CreateSubKey(SettingsTool.GetApplicationName()).CreateSubKey(SettingsTool.GetMainVersion());
+            // leaves the key chain in place under HKCU\Software. Both keys are closed after the
+            // read.
+            Microsoft.Win32.RegistryKey softwareKey = Registry.CurrentUser.OpenSubKey("Software", true);
+            appKey = softwareKey.CreateSubKey("Godman\\" + SettingsTool.GetApplicationName() + "\\" + SettingsTool.GetMainVersion());
 
             string 
             path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\GodmanRedovisning";
@@ -92,6 +114,8 @@ namespace sellenor.Utilities
 
             string 
             dataFile = (string)appKey.GetValue("datafile", path);
+            appKey.Close();
+            softwareKey.Close();
 
             DataManager dm = new DataManager();
 
