@@ -755,7 +755,8 @@ namespace sellenor.Data
 				// and the tables would then never be built.
 				if (!File.Exists(dataBasePath))
 				{
-					// Create database if it doesnt exist; a plain file name lies in the current folder
+					// Create database if it doesnt exist. A plain file name has no folder to create; it
+					// lies in the current folder.
 					if (Path.GetDirectoryName(dataBasePath) != "" && !Directory.Exists(Path.GetDirectoryName(dataBasePath)))
 					{
 						Directory.CreateDirectory(Path.GetDirectoryName(dataBasePath));
