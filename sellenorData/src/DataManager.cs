@@ -552,8 +552,7 @@ namespace sellenor.Data
 				SQLiteCommand selectCommand = mConnection.CreateCommand();
 				selectCommand.CommandText = command;
 
-				object obj = selectCommand.ExecuteScalar();
-				return obj;
+				return selectCommand.ExecuteScalar();
 			}
 			catch (Exception e)
 			{
@@ -618,9 +617,9 @@ namespace sellenor.Data
 			try
 			{
 				
-                Int32 success = adapter.Update(new DataRow[] { row });
+                Int32 updatedRows = adapter.Update(new DataRow[] { row });
 
-                if (success == 1)
+                if (updatedRows == 1)
                     return keyname;
                 else
                 { return ""; }
@@ -686,9 +685,8 @@ namespace sellenor.Data
 			{
 				try
 				{
-					SQLiteCommand dbCommand = null;
 					Begin();
-					dbCommand = mConnection.CreateCommand();
+					SQLiteCommand dbCommand = mConnection.CreateCommand();
 					dbCommand.CommandText = pCommandText;
 					num_rows_affected = dbCommand.ExecuteNonQuery();
 					Commit();
@@ -711,8 +709,7 @@ namespace sellenor.Data
 			{
 				try
 				{
-					SQLiteCommand dbCommand = null;
-					dbCommand = mConnection.CreateCommand();
+					SQLiteCommand dbCommand = mConnection.CreateCommand();
 					dbCommand.CommandText = pCommandText;
 					num_rows_affected = dbCommand.ExecuteNonQuery();
 				}
@@ -721,8 +718,8 @@ namespace sellenor.Data
 					// Without a transaction, a "duplicate column name" error is swallowed and the
 					// count so far, which is 0, is returned. This lets an ALTER TABLE ADD COLUMN
 					// run again on a database that already has the column.
-					bool linenotfound = commandException.Message.Contains("duplicate column name");
-					if (linenotfound)
+					bool duplicateColumn = commandException.Message.Contains("duplicate column name");
+					if (duplicateColumn)
 					{
 						return num_rows_affected;
 					}
@@ -1838,10 +1835,10 @@ namespace sellenor.Data
         private void Test()
         {
             // Test query
-            DataRowCollection testCollection = SelectTrustees("*");
+            SelectTrustees("*");
 
             // Test query
-            testCollection = SelectBeneficiaries("*");
+            SelectBeneficiaries("*");
         }
 
 		/// <summary>
