@@ -73,7 +73,7 @@ namespace sellenor.Business
       {
         try
         {
-          if (mAccountId == 0)
+          if (mAccountId == BusinessManager.NEW_ID)
           {
             var row = mDataManager.CreateAccount();
             row.BeginEdit();

@@ -68,12 +68,12 @@ namespace sellenor.Business
 
         // Ta bort de kontotransaktioner vilka inte finns med bland dom uppdaterade raderna
         DataRowCollection accountTransactions = mDataManager.SelectAccountTransactions(transactionId, "id");
-        bool byt;
+        bool deleteRow;
         // Every stored account transaction whose id is missing from the given rows is deleted, so
         // after saving the transaction has exactly the rows passed in.
         foreach (DataRow currentRow in accountTransactions)
         {
-          byt = true;
+          deleteRow = true;
           foreach (DataRow atrow in rows)
           {
             // Rows whose table has no id column never match a stored row, so every stored row is
@@ -81,9 +81,9 @@ namespace sellenor.Business
             if (atrow.Table.Columns.IndexOf("id") >= 0)
               // Den kan vara null, ny gör en post så id finns inte.
               if (atrow["id"].Equals(currentRow["id"]))
-                byt = false;
+                deleteRow = false;
           }
-          if (byt)
+          if (deleteRow)
           {
             mDataManager.DeleteAccountTransaction(System.Convert.ToInt64(currentRow["id"]));
           }
@@ -131,7 +131,7 @@ namespace sellenor.Business
           DataRow result;
           // For a new account transaction the row is pre-filled with beneficiary, year and account
           // and marked with inbook = 1.
-          if (mTransactionId == 0)
+          if (mTransactionId == BusinessManager.NEW_ID)
           {
             result = mDataManager.CreateAccountTransaction();
             result.BeginEdit();
@@ -144,30 +144,29 @@ namespace sellenor.Business
           }
           else
           {
-            DataRowCollection accountTransactionDataRow = mDataManager.SelectAccountTransactions(mTransactionId, "*");
+            DataRowCollection accountTransactionRows = mDataManager.SelectAccountTransactions(mTransactionId, "*");
             // One row means a single-account transaction. Two rows mean a transfer, and the row
             // belonging to this account is returned.
-            if (accountTransactionDataRow.Count == 1)
+            if (accountTransactionRows.Count == 1)
             {
-              return accountTransactionDataRow[0];
+              return accountTransactionRows[0];
             }
 
-            if (accountTransactionDataRow.Count == 2)
+            if (accountTransactionRows.Count == 2)
             {
-              foreach (var t in accountTransactionDataRow)
+              foreach (DataRow row in accountTransactionRows)
               {
-                result = (DataRow)t;
                 // Equals on a long only matches when the column value is a boxed long, so the
                 // accountid column must come back as Int64 for a match.
-                if (mAccountId.Equals(result["accountid"]))
-                  return result;
+                if (mAccountId.Equals(row["accountid"]))
+                  return row;
               }
               throw new Exception("Kontotransaktion för aktuellt konto hittades inte");
             }
             
             // Zero or more than two rows for a stored transaction are treated as errors, and the
             // error is wrapped in a BusinessException.
-            if (accountTransactionDataRow.Count == 0)
+            if (accountTransactionRows.Count == 0)
             {
               throw new Exception("Inga kontotransaktioner");
             }
@@ -193,20 +192,20 @@ namespace sellenor.Business
         {
           // A new transaction has no counter-account row, and a single-account transaction has
           // none either; null is returned in both cases.
-          if (mTransactionId == 0)
+          if (mTransactionId == BusinessManager.NEW_ID)
           {
             return null;
           }
           else
           {
-            DataRowCollection accountTransactionDataRow = mDataManager.SelectAccountTransactions(mTransactionId, "*");
-            if (accountTransactionDataRow.Count == 1)
+            DataRowCollection accountTransactionRows = mDataManager.SelectAccountTransactions(mTransactionId, "*");
+            if (accountTransactionRows.Count == 1)
               return null;
 
-            if (accountTransactionDataRow.Count == 2)
-              return mAccountId.Equals(accountTransactionDataRow[0]["accountid"]) ? accountTransactionDataRow[1] : accountTransactionDataRow[0];
+            if (accountTransactionRows.Count == 2)
+              return mAccountId.Equals(accountTransactionRows[0]["accountid"]) ? accountTransactionRows[1] : accountTransactionRows[0];
 
-            if (accountTransactionDataRow.Count == 0)
+            if (accountTransactionRows.Count == 0)
             {
               throw new Exception("Inga kontotransaktioner (motkontotransaktion)");
             }
@@ -256,7 +255,7 @@ namespace sellenor.Business
       {
         try
         {
-          if (mTransactionId == 0)
+          if (mTransactionId == BusinessManager.NEW_ID)
           {
             var row = mDataManager.CreateTransaction();
 

@@ -50,7 +50,7 @@ namespace sellenor.Business
         {
           // A new attachment is pre-filled with beneficiary, year and the next attachment number
           // for that beneficiary and year.
-          if (mAttachmentId == 0)
+          if (mAttachmentId == BusinessManager.NEW_ID)
           {
             var row = mDataManager.CreateAttachment();
 

@@ -54,7 +54,7 @@ namespace sellenor.Business
         {
           // A new beneficiary gets an empty row with no fields pre-set, unlike accounts and
           // transactions.
-          if (mBeneficiaryId == 0)
+          if (mBeneficiaryId == BusinessManager.NEW_ID)
           {
             return mDataManager.CreateBeneficiary();
           }

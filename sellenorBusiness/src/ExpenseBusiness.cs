@@ -64,7 +64,7 @@ namespace sellenor.Business
         {
           // An id of 0 (BusinessManager.NEW_ID) means a new expense entry, so an empty row is
           // returned instead of a database lookup.
-          if (mExpenseId == 0)
+          if (mExpenseId == BusinessManager.NEW_ID)
           {
             return mDataManager.CreateExpenseValue();
           }

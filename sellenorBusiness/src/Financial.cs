@@ -441,7 +441,6 @@ namespace sellenor.Business
 					bool			hasEndTag		= match.Groups[1].ToString().Length > 0 && match.Groups[4].ToString().Length == 0;
 					string			prefix			= match.Groups[2].ToString();
 					string			name			= match.Groups[3].ToString();
-					bool			hasSlash		= match.Groups[4].ToString().Length > 0;
 
 					int				matchStart		= match.Index;
 					int				matchEnd		= matchStart + match.Length;
@@ -682,7 +681,6 @@ namespace sellenor.Business
 					bool			hasEndTag		= match.Groups[1].ToString().Length > 0 && match.Groups[4].ToString().Length == 0;
 					string			prefix			= match.Groups[2].ToString();
 					string			name			= match.Groups[3].ToString();
-					bool			hasSlash		= match.Groups[4].ToString().Length > 0;
 
 
 					int				matchStart		= match.Index;
@@ -719,10 +717,10 @@ namespace sellenor.Business
 							inTableRow				= false;
 							// The block ends at the end tag itself, so the trailing piece is empty
 							// and only the text between the tags repeats.
-							int rtfRowEnd		= matchEnd;
+							int textRowEnd		= matchEnd;
 				
 							cutText.Add(template.Substring(cutFrom, matchStart - cutFrom));
-							cutText.Add(template.Substring(matchEnd, rtfRowEnd - matchEnd));
+							cutText.Add(template.Substring(matchEnd, textRowEnd - matchEnd));
 
 							DataRowCollection	rows	= GetDataRows(name);
 
@@ -744,7 +742,7 @@ namespace sellenor.Business
 								}
 							}
 
-							matchEnd			= rtfRowEnd;
+							matchEnd			= textRowEnd;
 						}
 					}
 					else if (inTableRow)
@@ -815,7 +813,7 @@ namespace sellenor.Business
 				{
 					// Id 0 means a new dependant. A blank row is created and tied to the
 					// beneficiary, so that saving it can link it.
-					if (mDependantId == 0)
+					if (mDependantId == BusinessManager.NEW_ID)
 					{
 						DataRow				row	= mDataManager.CreateDependant();
 

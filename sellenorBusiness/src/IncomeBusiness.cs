@@ -64,7 +64,7 @@ namespace sellenor.Business
         {
           // An id of 0 (BusinessManager.NEW_ID) means a new income entry, so an unsaved empty row
           // is returned instead of a database lookup.
-          if (mIncomeId == 0)
+          if (mIncomeId == BusinessManager.NEW_ID)
             return dataManager.CreateIncomeValue();
 
           return dataManager.SelectIncome(mIncomeId);
