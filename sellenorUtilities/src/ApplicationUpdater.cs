@@ -123,18 +123,14 @@ namespace sellenor.Utilities
 
             if (incomeTransacions.Count > 0)
             {
-                DataRow drTransaction;
-                DataRow drName;
                 // The check is case-insensitive, so a transaction named "Hyra" matches a
                 // configured "hyra" and is not added again.
                 foreach (DataRow dr in incomeTransacions)
                 {
-                    drTransaction = (DataRow)dr;
-                    compareString = drTransaction["name"].ToString();
+                    compareString = dr["name"].ToString();
                     foreach (DataRow drn in incomeNames)
                     {
-                        drName = (DataRow)drn;
-                        if (drName[0].ToString().ToLower() == compareString.ToLower())
+                        if (drn[0].ToString().ToLower() == compareString.ToLower())
                         {
                             value_exists = true;
                             break;
@@ -149,16 +145,12 @@ namespace sellenor.Utilities
 
             if (expenseTransacions.Count > 0)
             {
-                DataRow drTransaction;
-                DataRow drName;
                 foreach (DataRow dr in expenseTransacions)
                 {
-                    drTransaction = (DataRow)dr;
-                    compareString = drTransaction["name"].ToString();
+                    compareString = dr["name"].ToString();
                     foreach (DataRow drn in expenseNames)
                     {
-                        drName = (DataRow)drn;
-                        if (drName[0].ToString().ToLower() == compareString.ToLower())
+                        if (drn[0].ToString().ToLower() == compareString.ToLower())
                         {
                             value_exists = true;
                             break;

@@ -101,24 +101,18 @@ namespace sellenor.Utilities
         /// </summary>
         public static string GetCurrentDataFile()
         {
-            Microsoft.Win32.RegistryKey appKey;
             // CreateSubKey opens each key, or creates it if it is missing, so this call also
             // leaves the key chain in place under HKCU\Software. Both keys are closed after the
             // read.
-            Microsoft.Win32.RegistryKey softwareKey = Registry.CurrentUser.OpenSubKey("Software", true);
-            appKey = softwareKey.CreateSubKey("Godman\\" + SettingsTool.GetApplicationName() + "\\" + SettingsTool.GetMainVersion());
+            RegistryKey softwareKey = Registry.CurrentUser.OpenSubKey("Software", true);
+            RegistryKey appKey = softwareKey.CreateSubKey("Godman\\" + SettingsTool.GetApplicationName() + "\\" + SettingsTool.GetMainVersion());
 
-            string 
-            path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\GodmanRedovisning";
+            string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\GodmanRedovisning";
             path = Path.Combine(path, SettingsTool.GetDbName());
 
-            string 
-            dataFile = (string)appKey.GetValue("datafile", path);
+            string dataFile = (string)appKey.GetValue("datafile", path);
             appKey.Close();
             softwareKey.Close();
-
-            DataManager dm = new DataManager();
-
 
             // When developing mode is on, the registry value is ignored entirely.
             if (SettingsTool.GetDevelopingMode().ToLower() == "true") dataFile = SettingsTool.DevelopDbPath();

@@ -21,8 +21,7 @@ namespace sellenor.Utilities
             // and the backup.
             string path = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\GodmanRedovisning";
             string rPath = Path.Combine(path, "rapporter");
-            string tempPath = Path.Combine(rPath, pTemplateName);
-            return tempPath;
+            return Path.Combine(rPath, pTemplateName);
         }
     }
 }
